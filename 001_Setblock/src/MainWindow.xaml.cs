@@ -209,7 +209,7 @@ namespace Setblock
                 RegistryKey _U_keys;
                 String _Str="";
                 _Str = System.Environment.GetFolderPath(System.Environment.SpecialFolder.ProgramFilesX86, System.Environment.SpecialFolderOption.None);
-                _Str += @"\GIGABYTE\BUSB\Unstall_Service.exe GBTKILL";
+                _Str += @"\GIGABYTE\BUSB\Unstall_Service.exe MGBTKILL";
                 _U_keys = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry32);
                 _U_keys = _U_keys.OpenSubKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\{0AADC50C-C4F8-49A7-8699-AFE46875CA67}",RegistryKeyPermissionCheck.ReadWriteSubTree,RegistryRights.FullControl);
                 if (_U_keys != null)
