@@ -62,12 +62,19 @@ namespace SMC_WPF
                 {
                     return;
                 }
-                ScrollContentPresenter _rows = Find_Child<ScrollContentPresenter>(_list);
-                if (_rows == null || !_rows.IsDescendantOf(this))
+                // The rows show in the ScrollContentPresenter that holds the ItemsPresenter; the
+                // GridView's header has one of its own.
+                DependencyObject _rows = Find_Child<ItemsPresenter>(_list);
+                while (_rows != null && !(_rows is ScrollContentPresenter))
+                {
+                    _rows = VisualTreeHelper.GetParent(_rows);
+                }
+                ScrollContentPresenter _view = _rows as ScrollContentPresenter;
+                if (_view == null)
                 {
                     return;
                 }
-                Rect _clip = _rows.TransformToAncestor(this).TransformBounds(new Rect(_rows.RenderSize));
+                Rect _clip = _view.TransformToAncestor(this).TransformBounds(new Rect(_view.RenderSize));
                 Rect _area = Rect.Empty;
                 Double _left = Double.NaN;
                 dc.PushClip(new RectangleGeometry(_clip));
