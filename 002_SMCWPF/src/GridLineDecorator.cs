@@ -110,7 +110,7 @@ namespace SMC_WPF
                         dc.DrawLine(Line_Pen, new Point(_line_x, _area.Top), new Point(_line_x, _area.Bottom));
                     }
                     _area.Intersect(_clip);
-                    Grid_Line_size = _area.IsEmpty ? new Size() : _area.Size;
+                    Grid_Line_size = _area.Size;
                 }
                 dc.Pop();
             }
