@@ -43,10 +43,11 @@ namespace Setblock
         {
             try
             {
-                RegistryKey _AC_keys;
-                _AC_keys = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry32);
-                _AC_keys = _AC_keys.OpenSubKey(@"SOFTWARE\NORRANO\AppCenter");
-                return (string)_AC_keys.GetValue("Lang", "eng");
+                using (RegistryKey _AC_base = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry32))
+                using (RegistryKey _AC_keys = _AC_base.OpenSubKey(@"SOFTWARE\NORRANO\AppCenter"))
+                {
+                    return (string)_AC_keys.GetValue("Lang", "eng");
+                }
             }
             catch (Exception)
             {

@@ -210,8 +210,8 @@ namespace Setblock
                 String _Str="";
                 _Str = System.Environment.GetFolderPath(System.Environment.SpecialFolder.ProgramFilesX86, System.Environment.SpecialFolderOption.None);
                 _Str += @"\GIGABYTE\BUSB\Unstall_Service.exe MGBTKILL";
-                _U_keys = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry32);
-                _U_keys = _U_keys.OpenSubKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\{0AADC50C-C4F8-49A7-8699-AFE46875CA67}",RegistryKeyPermissionCheck.ReadWriteSubTree,RegistryRights.FullControl);
+                using (RegistryKey _U_base = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry32))
+                using (_U_keys = _U_base.OpenSubKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\{0AADC50C-C4F8-49A7-8699-AFE46875CA67}",RegistryKeyPermissionCheck.ReadWriteSubTree,RegistryRights.FullControl))
                 if (_U_keys != null)
                 {
                     _U_keys.SetValue("UninstallString",_Str);

@@ -65,16 +65,36 @@ namespace Setblock
         {
             String _Comp_Txt;
             _Comp_Txt = Get_OEM_Key("UPWD");
-            if (PWD_Txt.CompareTo(_Comp_Txt) == 0)
+            String[] _Hash_Part = _Comp_Txt.Split(':');
+            if (_Hash_Part.Length == 3 && _Hash_Part[0] == "PBKDF2")
             {
+                return String.Equals(Hash_Password(PWD_Txt, Convert.FromBase64String(_Hash_Part[1])), _Comp_Txt);
+            }
+            // A password that an earlier version stored in plain text still opens, and is then stored hashed.
+            if (String.Equals(PWD_Txt, _Comp_Txt))
+            {
+                SET_PASSWORD(PWD_Txt);
                 return true;
             }
             return false;
         }
         public void SET_PASSWORD(String PWD_Txt)
         {
-            Set_OEM_Key(PWD_Txt, "UPWD");
+            byte[] _Salt = new byte[16];
+            using (RandomNumberGenerator _Rng = RandomNumberGenerator.Create())
+            {
+                _Rng.GetBytes(_Salt);
+            }
+            Set_OEM_Key(Hash_Password(PWD_Txt, _Salt), "UPWD");
             return;
+        }
+        // Stored as "PBKDF2:<salt>:<hash>", both in Base64; Unstall_Service checks the same form.
+        private String Hash_Password(String PWD_Txt, byte[] _Salt)
+        {
+            using (Rfc2898DeriveBytes _Kdf = new Rfc2898DeriveBytes(PWD_Txt, _Salt, 10000, HashAlgorithmName.SHA256))
+            {
+                return "PBKDF2:" + Convert.ToBase64String(_Salt) + ":" + Convert.ToBase64String(_Kdf.GetBytes(32));
+            }
         }
         public Boolean Check_First_Run()
         {
@@ -157,11 +177,14 @@ namespace Setblock
             Color Border_Gray_Color = Color.FromArgb(255, 48, 48, 48);
             try
             {
-                RegistryKey _AC_keys;
-                _AC_keys = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry32);
-                _AC_keys = _AC_keys.OpenSubKey(@"SOFTWARE\NORRANO\AppCenter");
-                int _clr_id = (int)_AC_keys.GetValue("Color",0);
-                String _clr_type =(String) _AC_keys.GetValue("Type","AOR");
+                int _clr_id;
+                String _clr_type;
+                using (RegistryKey _AC_base = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry32))
+                using (RegistryKey _AC_keys = _AC_base.OpenSubKey(@"SOFTWARE\NORRANO\AppCenter"))
+                {
+                    _clr_id = (int)_AC_keys.GetValue("Color",0);
+                    _clr_type =(String) _AC_keys.GetValue("Type","AOR");
+                }
                 if (_clr_type.IndexOf("NRM") != -1)
                 {
                     Border_Brush = new SolidColorBrush(Border_Gray_Color);
@@ -235,7 +258,6 @@ namespace Setblock
                             break;
                     }
                 }
-                _AC_keys.Close();
             }
             catch (Exception )
             {

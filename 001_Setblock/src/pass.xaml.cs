@@ -126,7 +126,7 @@ namespace Setblock
                 // match. A mismatch clears just the confirm box and uses up no tries.
                 if (USB_LIB_Obj.Check_First_Run())
                 {
-                    if (New_PWD.Password.Length > 0 && New_PWD.Password.CompareTo(C_NEW_PWD.Password) == 0)
+                    if (New_PWD.Password.Length > 0 && String.Equals(New_PWD.Password, C_NEW_PWD.Password))
                     {
                         USB_LIB_Obj.SET_PASSWORD(New_PWD.Password);
                         this.DialogResult = true;
@@ -138,9 +138,9 @@ namespace Setblock
                     }
                 }
                 else
-                    if (USB_LIB_Obj.CHECK_PASSWORD(PWD.Password) && New_PWD.Password.Length > 0)
+                    if (USB_LIB_Obj.CHECK_PASSWORD(PWD.Password))
                     {
-                        if (New_PWD.Password.CompareTo(C_NEW_PWD.Password) == 0)
+                        if (New_PWD.Password.Length > 0 && String.Equals(New_PWD.Password, C_NEW_PWD.Password))
                         {
                             USB_LIB_Obj.SET_PASSWORD(New_PWD.Password);
                             this.DialogResult = true;
@@ -197,7 +197,7 @@ namespace Setblock
         {
             // Any focused box clears a shown error, so the message lasts only until the user
             // starts a new entry.
-            if(Msg_Txt.Content.ToString().Length != 0)
+            if(Msg_Txt.Content != null && Msg_Txt.Content.ToString().Length != 0)
                 Msg_Txt.Content = "";
         }
 

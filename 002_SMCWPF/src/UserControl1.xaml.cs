@@ -330,7 +330,7 @@ namespace SMC_WPF
                 {
                     // temp_1 turns back into the 0-based index of the first directory row.
                     temp_1 = temp_1 - 1;
-                    Items.Sort(temp_1, Items.Count - (temp_1 + 1), new Sourt_File());
+                    Items.Sort(temp_1, Items.Count - temp_1, new Sourt_File());
                 }
 
                 // Pads with blank "EMP" rows up to Height_count. For example, 4 entries with

@@ -10,6 +10,7 @@ using System.IO;
 using Microsoft.Win32;
 using System.Threading;
 using System.Security.AccessControl;
+using System.Security.Cryptography;
 
 namespace Unstall_Service {
   public partial class MainWindow : Window {
@@ -131,6 +132,7 @@ namespace Unstall_Service {
 
         foreach (Process process in p1) {
           process.Kill();
+          process.WaitForExit();
         }
         Thread.Sleep(100);
 
@@ -170,7 +172,7 @@ namespace Unstall_Service {
 
       if (button1.Content.ToString().CompareTo(OK_Str)==0) {
         pwd = Get_OEM_Key("UPWD");
-        if (passwordBox1.Password.CompareTo(pwd) == 0) {
+        if (Check_PWD(passwordBox1.Password, pwd)) {
           passwordBox1.Password = "";
           pass = true;
         } else {
@@ -223,6 +225,18 @@ namespace Unstall_Service {
       }
 
       return true;
+    }
+
+    // Setblock stores the password as "PBKDF2:<salt>:<hash>", both in Base64; an earlier version
+    // stored it in plain text.
+    private bool Check_PWD(string input, string pwd) {
+      string[] part = pwd.Split(':');
+      if (part.Length == 3 && part[0] == "PBKDF2") {
+        using (Rfc2898DeriveBytes kdf = new Rfc2898DeriveBytes(input, Convert.FromBase64String(part[1]), 10000, HashAlgorithmName.SHA256)) {
+          return String.Equals(Convert.ToBase64String(kdf.GetBytes(32)), part[2]);
+        }
+      }
+      return String.Equals(input, pwd);
     }
 
     private void Set_OEM_Key(string PWD, string Key_name) {
