@@ -236,9 +236,9 @@ namespace Setblock
             Show_Items.Add(new ViewData("0", LItem3_Str, But_Str2, "8"));
             Show_Items.Add(new ViewData("0", LItem4_Str, But_Str2, "11"));
             Show_Items.Add(new ViewData("0", LItem5_Str, But_Str2, "255"));
-            foreach (ViewData var_name in Show_Items)
+            foreach (ViewData _item in Show_Items)
             {
-                Device_List.Items.Add(var_name);
+                Device_List.Items.Add(_item);
             }
             for (int _inx = 0; _inx < Show_Items.Count; _inx++)
             {
@@ -257,13 +257,13 @@ namespace Setblock
         {
             String _tmp_str="";
             
-            foreach (String var_name in List_str)
+            foreach (String _entry in List_str)
             {
                 try
                 {
                     _tmp_str = "USB\\CLASS_";
                     _tmp_str += ID.ToString("X2");
-                    if (var_name.IndexOf(_tmp_str) != -1 )
+                    if (_entry.IndexOf(_tmp_str) != -1 )
                     {
                         return true;
                     }
@@ -277,18 +277,18 @@ namespace Setblock
         }
         private void LoadLanguage()
         {
-            ResourceDictionary _Res_Setings = null;
             ResourceDictionary _Res_Lang = null;
-            _Res_Setings = Lang.Get_Lang_Resource();
-            _Res_Lang = Lang.Get_UI_Resource();
-            if (_Res_Setings != null && _Res_Lang != null)
+            ResourceDictionary _Res_UI = null;
+            _Res_Lang = Lang.Get_Lang_Resource();
+            _Res_UI = Lang.Get_UI_Resource();
+            if (_Res_Lang != null && _Res_UI != null)
             {
                 if (this.Resources.MergedDictionaries.Count > 0)
                 {
                     this.Resources.MergedDictionaries.Clear();
                 }
+                this.Resources.MergedDictionaries.Add(_Res_UI);
                 this.Resources.MergedDictionaries.Add(_Res_Lang);
-                this.Resources.MergedDictionaries.Add(_Res_Setings);
 
                 Change_Lang();
             }
@@ -326,16 +326,16 @@ namespace Setblock
         }
         private void Device_List_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            foreach (ViewData var_name in Device_List.Items)
+            foreach (ViewData _item in Device_List.Items)
             {
-                var_name.Id = But_Str2;
+                _item.Id = But_Str2;
             }
             if (Device_List.SelectedItems != null && Device_List.SelectedItems.Count!=0) 
             { 
 
-                foreach (ViewData var_name in Device_List.SelectedItems)
+                foreach (ViewData _item in Device_List.SelectedItems)
                 {
-                    var_name.Id = But_Str1;
+                    _item.Id = But_Str1;
 
                 }
             }
