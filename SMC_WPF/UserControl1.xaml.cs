@@ -303,34 +303,34 @@ namespace SMC_WPF
                 // Directory rows, because "File" > "Disk" > "Directory".
                 Items.Sort(new Sourt_Type());
 
-                int temp_1 = 0;
-                Boolean temp_2 = false;
+                int dir_row = 0;
+                Boolean has_directory = false;
 
                 foreach (ViewData item in Items)
                 {
-                    temp_1 = temp_1 + 1;
+                    dir_row = dir_row + 1;
                     if (item.Name.IndexOf("Directory") != -1)
                     {
                         // Sorting changes the list being enumerated, so the break must follow at
-                        // once, since a further MoveNext would throw. Indices 0 to temp_1-2 hold
+                        // once, since a further MoveNext would throw. Indices 0 to dir_row-2 hold
                         // the file rows and the ".." row, which this orders by displayed name.
-                        Items.Sort(0, temp_1-1, new Sourt_File());
-                        temp_2 = true;
+                        Items.Sort(0, dir_row-1, new Sourt_File());
+                        has_directory = true;
                         break;
                     }
 
                 }
 
                 // With no directory rows, the whole list (files and "..") is ordered by name.
-                if (!temp_2)
+                if (!has_directory)
                 {
                     Items.Sort(new Sourt_File());
                 }
                 else
                 {
-                    // temp_1 turns back into the 0-based index of the first directory row.
-                    temp_1 = temp_1 - 1;
-                    Items.Sort(temp_1, Items.Count - temp_1, new Sourt_File());
+                    // dir_row turns back into the 0-based index of the first directory row.
+                    dir_row = dir_row - 1;
+                    Items.Sort(dir_row, Items.Count - dir_row, new Sourt_File());
                 }
 
                 // Pads with blank "EMP" rows up to Height_count. For example, 4 entries with
