@@ -56,7 +56,7 @@ namespace SMC_WPF
             return Path.GetFileNameWithoutExtension(path);
         }
 
-        public Boolean check_indtalled()
+        public Boolean check_installed()
         {
             RegistryKey rk = Registry.LocalMachine.OpenSubKey(Host_Key);
             if (rk == null)

@@ -397,7 +397,7 @@ namespace SMC_WPF
                 }
                 else if (selected.Name.IndexOf("File") != -1)
                 {
-                    if (new SMC_Function().check_indtalled())
+                    if (new SMC_Function().check_installed())
                     {
                         // WhiteList is capped at 10 entries. The path goes to SCList, then the
                         // shortcut name goes to WhiteList.
@@ -418,7 +418,7 @@ namespace SMC_WPF
                 }
                 else if (selected.Name.IndexOf("White") != -1)
                 {
-                    if (new SMC_Function().check_indtalled())
+                    if (new SMC_Function().check_installed())
                     {
                         // The row's Full_path is the SCList path it was listed with. Its WhiteList
                         // name is derived from that same path.

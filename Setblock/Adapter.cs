@@ -5,22 +5,22 @@ namespace Setblock
 {
     public static class Adapter
     {
-        public static SynchronizationContext Dispacher { get; private set; }
+        public static SynchronizationContext Dispatcher { get; private set; }
 
         public static void Initialize()
         {
-            if (Dispacher == null)
-                Dispacher = SynchronizationContext.Current;
+            if (Dispatcher == null)
+                Dispatcher = SynchronizationContext.Current;
         }
 
         public static void Invoke(SendOrPostCallback d, object state)
         {
-            Dispacher.Send(d, state);
+            Dispatcher.Send(d, state);
         }
 
         public static void BeginInvoke(SendOrPostCallback d, object state)
         {
-            Dispacher.Post(d, state);
+            Dispatcher.Post(d, state);
         }
     }
 }

@@ -35,7 +35,7 @@ namespace Setblock
         private String But_Str1;
         private String But_Str2;
         private String OK_Str;
-        private Thread Reg_thred;
+        private Thread Reg_thread;
         private Boolean ExitFlag;
 
         public MainWindow()
@@ -107,9 +107,9 @@ namespace Setblock
             USB_Obj.Upd_UI = new USB_LIB.GUIUpdateDelegate(UI_Fun);
             Ini_UI();
             Set_Device_status();
-            Reg_thred = new Thread(new ThreadStart(Reg_Obj_RegChanged));
-            Reg_thred.IsBackground = true;
-            Reg_thred.Start();
+            Reg_thread = new Thread(new ThreadStart(Reg_Obj_RegChanged));
+            Reg_thread.IsBackground = true;
+            Reg_thread.Start();
         }
         void Reg_Obj_RegChanged()
         {
@@ -157,7 +157,7 @@ namespace Setblock
                 if (wp == DBT_DEVNODES_CHANGED)
                 {
 
-                    N_USB_Count = USB_Obj.Emun_USB_Device(true);
+                    N_USB_Count = USB_Obj.Enum_USB_Device(true);
                     if (N_USB_Count != O_USB_Count)
                     {
                         O_USB_Count = N_USB_Count;
@@ -179,7 +179,7 @@ namespace Setblock
             Title_PIC.Source = USB_Obj.doGetImageSourceFromResource("Setblock", @"Images\" + USB_Obj.Title_Pic);
             Top_Border_BG.ImageSource = USB_Obj.doGetImageSourceFromResource("Setblock", @"Images\" + USB_Obj.Top_Pic);
             Logo_Pic.Source = USB_Obj.doGetImageSourceFromResource("Setblock", @"Images\" + USB_Obj.Logo_Pic);
-            O_USB_Count = USB_Obj.Emun_USB_Device(true);
+            O_USB_Count = USB_Obj.Enum_USB_Device(true);
             Set_List();
         }
         public int UI_Fun(Object x, int Sel)

@@ -115,7 +115,7 @@ namespace Setblock
             }
             return 28;
         }
-        public int Emun_USB_Device(Boolean Reflash)
+        public int Enum_USB_Device(Boolean Refresh)
         {
 
             hwh.OS_SEL = Check_OS_64BIT();
@@ -169,10 +169,10 @@ namespace Setblock
         {
             Color Blue_Color = Color.FromArgb(255,  0, 110, 255);
             Color Red_Color = Color.FromArgb(255, 255, 0, 0);
-            Color Geen_Color = Color.FromArgb(255, 0, 200, 0);
+            Color Green_Color = Color.FromArgb(255, 0, 200, 0);
             Color Orange_Color = Color.FromArgb(255, 255, 100, 0);
             Color White_Color = Color.FromArgb(255, 255, 255, 255);
-            Color Blace_Color = Color.FromArgb(255, 0, 0, 0);
+            Color Black_Color = Color.FromArgb(255, 0, 0, 0);
             Color Gray_Color = Color.FromArgb(255, 37, 37, 37);
             Color Border_Gray_Color = Color.FromArgb(255, 48, 48, 48);
             try
@@ -204,7 +204,7 @@ namespace Setblock
                             icon_Pic = @"USB_O.ico";
                             break;
                         case 2:
-                            Foreground_Brush = new SolidColorBrush(Geen_Color);
+                            Foreground_Brush = new SolidColorBrush(Green_Color);
                             Title_Pic = "Title_G.jpg";
                             icon_Pic = @"USB_G.ico";
                             break;
@@ -217,7 +217,7 @@ namespace Setblock
                 }
                 else
                 {
-                    Background_Brush = new SolidColorBrush(Blace_Color);
+                    Background_Brush = new SolidColorBrush(Black_Color);
                     if (_clr_type.IndexOf("AOR") != -1)
                     {
                         Logo_Pic = "LOGO_SELTEVIA.png";
@@ -243,8 +243,8 @@ namespace Setblock
                             Top_Pic = "Top_O.png";
                             break;
                         case 2:
-                            Border_Brush = new SolidColorBrush(Geen_Color);
-                            Foreground_Brush = new SolidColorBrush(Geen_Color);
+                            Border_Brush = new SolidColorBrush(Green_Color);
+                            Foreground_Brush = new SolidColorBrush(Green_Color);
                             Title_Pic = "Title_G.jpg";
                             icon_Pic = @"USB_G.ico";
                             Top_Pic = "Top_G.png";

@@ -81,7 +81,7 @@ namespace Setblock
 
         private bool Change_Lang()
         {
-            bool sucess = true;
+            bool success = true;
             try
             {
                 PWD_TITLE_txt = this.FindResource("Pass_Str3") as string;
@@ -95,9 +95,9 @@ namespace Setblock
                 // labels keep their XAML defaults, because Window_Loaded only copies them when
                 // this returns true.
                 Msg_Txt_txt = "Please Corfim your new password";
-                sucess = false;
+                success = false;
             }
-            return sucess;
+            return success;
         }
 
         private void C_But_Click(object sender, RoutedEventArgs e)

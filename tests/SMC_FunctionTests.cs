@@ -111,10 +111,10 @@ namespace Tests
         public void Installed_follows_the_host_key()
         {
             Assert.Null(Registry.LocalMachine.OpenSubKey(Host_Key));
-            Assert.False(new SMC_Function().check_indtalled());
+            Assert.False(new SMC_Function().check_installed());
 
             Registry.LocalMachine.CreateSubKey(Host_Key).Close();
-            Assert.True(new SMC_Function().check_indtalled());
+            Assert.True(new SMC_Function().check_installed());
         }
 
         [Fact]
