@@ -35,10 +35,9 @@ namespace SMC_WPF
 
         public void Set_Item_header(List<GridViewColumn> Cols)
         {
-              GridView gridView = new GridView();
-              // The new GridView is discarded. The cast requires the View set in XAML to be a
-              // GridView, and that same view has its columns replaced.
-              gridView = (GridView)listView1.View;
+              // The cast requires the View set in XAML to be a GridView, and that same view has
+              // its columns replaced.
+              GridView gridView = (GridView)listView1.View;
               gridView.Columns.Clear();
               // 在列集合中加入一个表头列
               foreach (var item in Cols)
@@ -263,11 +262,9 @@ namespace SMC_WPF
         #region 檔案 Dir list
         public List<ViewData> Dir_list(string Root_directory)
         {
-            List<ViewData> Items_temp = new List<ViewData>();
-
             // This copy is taken before Items is cleared, so a folder that cannot be read puts
             // back the rows held on entry.
-            Items_temp = Items.ToList<ViewData>();
+            List<ViewData> Items_temp = Items.ToList<ViewData>();
 
 
             try

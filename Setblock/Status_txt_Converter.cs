@@ -31,8 +31,7 @@ namespace Setblock
                   
                 }
 
-                Boolean _tmp_Val = (Boolean)value;
-                if (_tmp_Val == true)
+                if ((Boolean)value)
                 {
                     value = _Strs1;
                 }

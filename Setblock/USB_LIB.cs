@@ -38,7 +38,6 @@ namespace Setblock
                 _assembly = System.Reflection.Assembly.GetExecutingAssembly();
                 resourceName = _assembly.GetName().Name;
                 stream = _assembly.GetManifestResourceStream(resourceName + ".Lang.Cht.xml");
-                _XmlDoc = null;
                 _XmlDoc = new XmlDocument();
                 _XmlDoc.Load(stream);
                 langr = _XmlDoc.SelectSingleNode("lang");
@@ -47,18 +46,15 @@ namespace Setblock
                     _tmp_str = node.Attributes["Name"].Value;
                     if (Str_name.CompareTo(_tmp_str) == 0)
                     {
-                        _tmp_str = node.InnerText;
-                        return _tmp_str;
+                        return node.InnerText;
                     }
                 }
 
-                _tmp_str = Default_str;
-                return _tmp_str;
+                return Default_str;
             }
             catch (Exception)
             {
-                _tmp_str = Default_str;
-                return _tmp_str;
+                return Default_str;
             }
         }
         public Boolean CHECK_PASSWORD(String PWD_Txt)
@@ -119,8 +115,7 @@ namespace Setblock
         {
 
             hwh.OS_SEL = Check_OS_64BIT();
-            int _retnum = hwh.GetAll(Check_OS_64BIT());
-            return _retnum;
+            return hwh.GetAll(Check_OS_64BIT());
         }
         public void Set_OEM_Key(String PWD, String Key_name)
         {
